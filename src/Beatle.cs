@@ -243,7 +243,7 @@ public class Beatle : MonoBehaviour {
 
     private void OnTriggerEnter2D(Collider2D collision) {
         if (escapingToWindow && currentTarget != null && collision.gameObject == currentTarget.gameObject) {
-            Singleton<SceneLoader>.Instance.LoadScene(2);
+            Singleton<SceneLoader>.Instance.LoadScene(currentTarget.loadSceneIndex);
         }
     }
 }
