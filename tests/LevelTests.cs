@@ -1,4 +1,3 @@
-using System.Linq;
 using _Project.Scripts;
 using _Project.Scripts.Utils;
 using UnityEngine;
@@ -128,7 +127,8 @@ public class LevelTests
     [Fact]
     public void EscapePausesAndResumesTheBeetleAndTheLamp()
     {
-        var sparks = Play("move 960 540", "click", "wait 0.5", "esc") == null ? null : Player.Lamp.GetComponentInChildren<ParticleSystem>();
+        Play("move 960 540", "click", "wait 0.5", "esc");
+        var sparks = Player.Lamp.GetComponentInChildren<ParticleSystem>();
         var stopped = BeetleAt;
         Do("wait 0.5");
         Assert.True(Controller.IsGamePaused);
