@@ -82,7 +82,6 @@ namespace UnityEngine
     /// <summary>Logs go to standard error, so the Player's lines on standard output stay clean.</summary>
     public static class Debug
     {
-        public static void Log(object message) => Console.Error.WriteLine(message);
         public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
     }

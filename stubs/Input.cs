@@ -44,13 +44,8 @@ namespace UnityEngine.InputSystem
         static readonly List<InputAction> Enabled = new List<InputAction>();
         readonly string binding;
 
-        public InputAction(string name = null, string binding = null)
-        {
-            this.name = name;
-            this.binding = binding;
-        }
+        public InputAction(string name = null, string binding = null) => this.binding = binding;
 
-        public string name { get; }
         public event Action<CallbackContext> performed;
 
         public void Enable()

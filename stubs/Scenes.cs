@@ -50,7 +50,5 @@ namespace UnityEngine
         internal AsyncOperation(int sceneIndex) => this.sceneIndex = sceneIndex;
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public bool isDone => progress >= 1f;
-        internal override Func<bool> Until() => () => isDone;
     }
 }
