@@ -69,6 +69,19 @@ public class AudioUiTests
         Assert.InRange(music.volume, 0.4f, 0.6f);
         Player.Wait(0.6f);
         Assert.Equal((false, 1f), (music.isPlaying, music.volume));
+
+        Audio.PlayMusic(AudioType.Music, 0.7f, false);
+        Audio.StopMusic();
+        Player.Wait(0.5f);
+        Audio.PlayMusic(AudioType.Music, 0.4f, false);
+        Player.Wait(1f);
+        Assert.Equal((true, 0.4f), (music.isPlaying, music.volume));
+
+        Audio.PlayMusic(AudioType.Music, 0.4f);
+        Player.Wait(0.5f);
+        Audio.StopMusic(false);
+        Player.Wait(2.5f);
+        Assert.False(music.isPlaying);
     }
 
     [Fact]

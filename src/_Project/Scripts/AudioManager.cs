@@ -146,12 +146,17 @@ namespace _Project.Scripts
             if (clip == null)
                 return;
                 
-            // A new request cancels any crossfade in progress, so only the latest clip is faded
-            // in.
+            // A new request cancels any crossfade or fade-out in progress, so only the latest clip
+            // is faded in and nothing stops it afterwards.
             if (_crossFade != null)
             {
                 StopCoroutine(_crossFade);
                 _crossFade = null;
+            }
+            if (_musicFadeCoroutine != null)
+            {
+                StopCoroutine(_musicFadeCoroutine);
+                _musicFadeCoroutine = null;
             }
 
             if (fade)
@@ -173,6 +178,12 @@ namespace _Project.Scripts
             {
                 StopCoroutine(_musicFadeCoroutine);
                 _musicFadeCoroutine = null;
+            }
+            // A crossfade still running would start its new clip after the stop.
+            if (_crossFade != null)
+            {
+                StopCoroutine(_crossFade);
+                _crossFade = null;
             }
 
             // A faded stop restores the starting volume afterwards, so later plays keep the old
