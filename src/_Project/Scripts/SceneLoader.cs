@@ -24,8 +24,9 @@ namespace _Project.Scripts
         private IEnumerator FadeInCoroutine()
         {
             animator.Play(FADE_IN);
-            // The state info is read in the same frame as Play, so the length may still be that of
-            // the previous state.
+            // The state info is read a frame after Play, once the animator has entered FadeIn;
+            // in the same frame its length would still be that of the previous state.
+            yield return null;
             var animationInfo = animator.GetCurrentAnimatorStateInfo(0);
                 
             float animationLength = animationInfo.length;
