@@ -12,6 +12,7 @@ namespace _Project.Scripts
         
         private Light2D _light2D;
         private LightTarget _lightTarget;
+        private bool _started;
 
         private void Awake()
         {
@@ -22,7 +23,15 @@ namespace _Project.Scripts
         private void Start()
         {
             // Subscribes in Start so that the PlayerController singleton has finished its Awake.
+            _started = true;
             if (Singleton<PlayerController>.Instance != null)
+                Singleton<PlayerController>.Instance.OnFlashLightSwitchEvent += OnFlashLightSwitchEvent;
+        }
+
+        private void OnEnable()
+        {
+            // Start makes the first subscription; a later enable renews the one OnDisable removed.
+            if (_started && Singleton<PlayerController>.Instance != null)
                 Singleton<PlayerController>.Instance.OnFlashLightSwitchEvent += OnFlashLightSwitchEvent;
         }
 
