@@ -94,7 +94,11 @@ public class LightToggle : MonoBehaviour {
         foreach (var p in _particleSystems) {
             if (p != null) {
                 if (isPaused) p.Pause();
-                else p.Play();
+                else {
+                    // Particles of a light that is switched off stay stopped.
+                    LightTarget target = p.GetComponentInParent<LightTarget>();
+                    if (target == null || target.isActive) p.Play();
+                }
             }
         }
     }
