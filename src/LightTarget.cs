@@ -11,7 +11,7 @@ public class LightTarget : MonoBehaviour {
     [Header("Window Settings")]
     public bool isWindow = false;
 
-    [Header("SobachieOnOff")]
+    [Header("OnOff")]
     public bool isActive = true;
     
     public int loadSceneIndex = 1;
