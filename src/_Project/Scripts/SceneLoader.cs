@@ -27,9 +27,7 @@ namespace _Project.Scripts
             // The state info is read a frame after Play, once the animator has entered FadeIn;
             // in the same frame its length would still be that of the previous state.
             yield return null;
-            var animationInfo = animator.GetCurrentAnimatorStateInfo(0);
-                
-            float animationLength = animationInfo.length;
+            float animationLength = animator.GetCurrentAnimatorStateInfo(0).length;
             
             // Realtime wait so the fade still finishes while time scale is zero.
             yield return new WaitForSecondsRealtime(animationLength);

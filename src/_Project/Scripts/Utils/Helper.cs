@@ -14,8 +14,7 @@ namespace _Project.Scripts.Utils
             if (MainCamera)
             {
                 screenPoint.z = MainCamera.nearClipPlane;
-                screenPoint = MainCamera.ScreenToWorldPoint(screenPoint);
-                return screenPoint;
+                return MainCamera.ScreenToWorldPoint(screenPoint);
             }
             
             // Without a main camera every point maps to the origin.
