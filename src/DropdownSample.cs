@@ -13,6 +13,6 @@ public class DropdownSample : MonoBehaviour {
     public void OnButtonClick() {
         text.text = dropdownWithPlaceholder.value > -1 ?
             $"Selected values:\n{dropdownWithoutPlaceholder.value} - {dropdownWithPlaceholder.value}" :
-            $"Error: Please make a selection";
+            "Error: Please make a selection";
     }
 }

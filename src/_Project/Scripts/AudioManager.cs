@@ -21,7 +21,7 @@ namespace _Project.Scripts
         private AudioType startMusic;
         
         private readonly Dictionary<AudioSource, Coroutine> _activeSounds = new();
-        private Utils.ObjectPool<AudioSource> _audioSourcePool;
+        private ObjectPool<AudioSource> _audioSourcePool;
         private AudioLibrary _audioLibrary;
         private Coroutine _crossFade;
         private Coroutine _musicFadeCoroutine;
